@@ -1,0 +1,8 @@
+namespace Quadanor.Riddlord.UI.Panels
+{
+    using UnityEngine.Events;
+
+    public class StringEvent : UnityEvent<string>
+    {
+    }
+}
