@@ -17,6 +17,7 @@ namespace Quadanor.Example
             WebEnvironment.Instance.AmazonIdentityPool = "eu-central-1:6f1c2b8e-4d7a-4e1f-9a3b-2c5d8e7f0a14";
             WebEnvironment.Instance.CdnUrl = "quadanor-cdn";
 
+            SocialManager.Instance.Initialize(() => Debug.Log("Socials are initialized"), SocialManager.Socials.AMAZON);
             Debug.Log(AmazonUtility.GetPreSignedURL("riddlord/labyrinth.png"));
         }
     }

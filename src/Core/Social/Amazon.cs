@@ -104,6 +104,10 @@ namespace Quadanor.Core.Social
 
                         m_playerInfo.SynchronizeAsync();
                     }
+                    else
+                    {
+                        callback.Invoke(false);
+                    }
                 }
             );
         }
