@@ -34,7 +34,7 @@ namespace Quadanor.Core.Social
             const string SERVICE = "s3";
             DateTime signedAt = DateTime.UtcNow;
 
-            string serviceConfig = $"https://{SERVICE}.{region}.amazonaws.com/{bucketName}/{filePath}";
+            string fileUrl = $"https://{SERVICE}.{region}.amazonaws.com/{bucketName}/{filePath}";
             const string HASH_ALGORITHM = "AWS4-HMAC-SHA256";
             string credentialString = $"{accessKey}/{signedAt.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}/{region}/{SERVICE}/aws4_request";
             string currentTime = signedAt.ToString("yyyyMMddTHHmmssZ", CultureInfo.InvariantCulture);
@@ -73,7 +73,7 @@ namespace Quadanor.Core.Social
             string signature = AmazonUtility.ComputeSignature(accessKey, secretKey, region, signedAt, SERVICE,
                 signedHeaders, canonicalRequest).Signature;
 
-            return $"{serviceConfig}?{canonicalQueryString}&X-Amz-Signature={signature}";
+            return $"{fileUrl}?{canonicalQueryString}&X-Amz-Signature={signature}";
         }
 
         public static byte[] HMACSHA256(string data, byte[] key)
