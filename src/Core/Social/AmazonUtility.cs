@@ -36,8 +36,8 @@ namespace Quadanor.Core.Social
 
             string fileUrl = $"https://{SERVICE}.{region}.amazonaws.com/{bucketName}/{filePath}";
             const string HASH_ALGORITHM = "AWS4-HMAC-SHA256";
-            string credentialString = $"{accessKey}/{signedAt.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}/{region}/{SERVICE}/aws4_request";
-            string currentTime = signedAt.ToString("yyyyMMddTHHmmssZ", CultureInfo.InvariantCulture);
+            string credentialString = $"{accessKey}/{AWS4Signer.FormatDateTime(signedAt, "yyyyMMdd")}/{region}/{SERVICE}/aws4_request";
+            string currentTime = AWS4Signer.FormatDateTime(signedAt, "yyyyMMddTHHmmssZ");
 
             Dictionary<string, string> query = new Dictionary<string, string> {
                 { "X-Amz-Algorithm", HASH_ALGORITHM },
